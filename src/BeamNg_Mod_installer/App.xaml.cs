@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace BeamNg_Mod_installer
+{
+    public partial class App : Application
+    {
+    }
+}
