@@ -161,6 +161,7 @@ namespace BeamNg_Mod_installer
             if (files.Count < 1)
             {
                 Warn(Warnings.Warnings.DownloadsOld);
+                return;
             }
 
             for(int i=0; i < files.Count; i++)
@@ -216,12 +217,8 @@ namespace BeamNg_Mod_installer
                 dPanel.HorizontalAlignment = HorizontalAlignment.Left;
                 dPanel.Background = this.Background;
 
-                string[] fileName = file.Name.Split('.');
                 Label label = new Label();
                 label.Content = file.Name;
-                // A WPF element Name must be a valid identifier, so a file name starting with a
-                // digit or containing a dash makes this assignment throw.
-                label.Name = fileName[0];
                 label.Background = this.Background.Clone();
                 label.Foreground = this.BeamNGFolder.Foreground.Clone();
                 label.VerticalAlignment = VerticalAlignment.Top;
