@@ -275,7 +275,7 @@ namespace BeamNg_Mod_installer
                 // that were removed after the scan.
                 if(file.Exists && checkBoxes[validfiles.IndexOf(file)].IsChecked == true)
                 {
-                    // File.Move throws if a file with the same name is already in mods.
+                    System.IO.File.Delete(validpath + @"\mods" + @"\" + file.Name);
                     System.IO.File.Move(file.FullName, validpath + @"\mods" + @"\" + file.Name);
                 }
             }
