@@ -188,22 +188,27 @@ namespace BeamNg_Mod_installer
             foreach(FileInfo file in searchablefiles)
             {
                 bool isvalid = false;
-                // OpenRead throws on a .zip that is not a valid archive, and nothing here catches
-                // it.
-                using (ZipArchive archive = ZipFile.OpenRead(file.FullName)) //Checking if zip is valid beamng mod
+                try
                 {
-                    foreach (ZipArchiveEntry entry in archive.Entries)
+                    using (ZipArchive archive = ZipFile.OpenRead(file.FullName)) //Checking if zip is valid beamng mod
                     {
-                        if(entry.FullName.EndsWith(".jbeam"))
+                        foreach (ZipArchiveEntry entry in archive.Entries)
                         {
-                            isvalid = true; //File is valid mod, final filtering
-                            break;
+                            if(entry.FullName.EndsWith(".jbeam"))
+                            {
+                                isvalid = true; //File is valid mod, final filtering
+                                break;
+                            }
+                        }
+                        if(isvalid)
+                        {
+                            validfiles.Add(file);
                         }
                     }
-                    if(isvalid)
-                    {
-                        validfiles.Add(file);
-                    }
+                }
+                catch (Exception ex) when (ex is InvalidDataException || ex is IOException)
+                {
+                    // A broken or locked archive is not a valid mod, so it is left out of the list.
                 }
             }
         }
