@@ -276,9 +276,9 @@ namespace BeamNg_Mod_installer
             }
             foreach (FileInfo file in validfiles)
             {
-                // Uses the shared index to find this file's checkbox; file.Exists skips archives
+                // Uses the shared index to find this file's checkbox; File.Exists skips archives
                 // that were removed after the scan.
-                if(file.Exists && checkBoxes[validfiles.IndexOf(file)].IsChecked == true)
+                if(File.Exists(file.FullName) && checkBoxes[validfiles.IndexOf(file)].IsChecked == true)
                 {
                     System.IO.File.Delete(validpath + @"\mods" + @"\" + file.Name);
                     System.IO.File.Move(file.FullName, validpath + @"\mods" + @"\" + file.Name);
