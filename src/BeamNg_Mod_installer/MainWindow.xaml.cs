@@ -96,7 +96,7 @@ namespace BeamNg_Mod_installer
             for (int i = 0; i < beamngfolders.Length; i++)
             {
                 DirectoryInfo dirinfo= new DirectoryInfo(beamngfolders[i]);
-                beamngfloats[i] = float.Parse(dirinfo.Name.ToString(), CultureInfo.InvariantCulture);
+                beamngfloats[i] = float.Parse(dirinfo.Name, CultureInfo.InvariantCulture);
             }
             float max = beamngfloats.Max(); //Get newest beamng version folder
             // IndexOf returns the first folder holding the largest value, so ties go to the
