@@ -167,11 +167,10 @@ namespace BeamNg_Mod_installer
             for(int i=0; i < files.Count; i++)
             {
                 if(files[i].Extension != ".zip") {
-                    int temp = filesDaysSinceDownloaded[i];
                     files.Remove(files[i]);
                     // List.Remove deletes the first matching value rather than the entry at i, so
                     // with equal day counts the two lists can drift out of step.
-                    filesDaysSinceDownloaded.Remove(temp);
+                    filesDaysSinceDownloaded.Remove(filesDaysSinceDownloaded[i]);
                     // Steps back because removal shifts the next file into index i.
                     i--;
                 }
