@@ -133,12 +133,12 @@ namespace BeamNg_Mod_installer
             filesDaysSinceDownloaded.Capacity = files.Count + 1;
 
 
-            DateTime now = System.DateTime.Today; //For checking in days
+            DateTime today = System.DateTime.Today; //For checking in days
             for(int i = 0; i < files.Count; i++)
             {
                 // Today is midnight, so a file written earlier today gives a negative span and a
                 // day count of 0.
-                TimeSpan span = now - files[i].LastWriteTime;
+                TimeSpan span = today - files[i].LastWriteTime;
                 filesDaysSinceDownloaded.Add(span.Days);
             }
             // -10 marks "no old file found"; any real cut index is 0 or more.
